@@ -428,6 +428,20 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 			}
 		}
 
+		/// <summary>
+		/// Links the dropped group address to the row under the drop point; DragOver has refused every
+		/// drop that may not link.
+		/// </summary>
+		private void DeviceCommunicationObjectListView_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
+		{
+			DcoListItem item	= GetItemFromPoint(this.PointToClient(new Point(e.X, e.Y)));
+			if ((item != null) && (e.Effect == DragDropEffects.Link))
+			{
+				item.DeviceCommunicationObject.Associations.Add(GetDragObject(e) as IGroupAddress);
+				item.Update();
+			}
+		}
+
 		private void menuItemSetDcoVisible_Click(object sender, System.EventArgs e)
 		{
 			DcoListItem item	= GetSelectedItem();
