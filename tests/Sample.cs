@@ -114,9 +114,9 @@ namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 		}
 
 		/// <summary>
-		/// Raises a control's protected event method, such as OnValidated, as Windows Forms does.
+		/// Raises a control's or menu's protected event method, such as OnValidated, as Windows Forms does.
 		/// </summary>
-		public static void Raise(Control control, string method, EventArgs args)
+		public static void Raise(object control, string method, EventArgs args)
 		{
 			MethodInfo raise = control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { args.GetType() }, null);
 			raise.Invoke(control, new object[] { args });
