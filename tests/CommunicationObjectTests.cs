@@ -152,6 +152,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 					Assert.Equal(0, listBox.Items.Count);
 					Sample.Click(associations, "Close");
 				}, Menu(dialog, "menuItemRemoveAssoc").PerformClick);
+				Assert.Equal("", List(dialog).Items[0].SubItems[2].Text);
 			});
 			Assert.Empty(Associations(0));
 			Assert.Equal(-1, Address("Kitchen switch").CommunicationObjectLength);
