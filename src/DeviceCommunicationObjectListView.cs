@@ -458,6 +458,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 				dlg.DeviceCommunicationObject		= item.DeviceCommunicationObject;
 
 				dlg.ShowDialog();
+				dlg.Dispose();
 				item.Update();
 			}
 		}

@@ -270,8 +270,8 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 						control = new NumericUpDown();
 						control.Size = controlSize;
 						control.Location = ctlPos;
-						(control as NumericUpDown).Minimum = (decimal) Convert.ToInt32(type.MinimumValue);
-						(control as NumericUpDown).Maximum = (decimal) Convert.ToInt32(type.MaximumValue);
+						(control as NumericUpDown).Minimum = Convert.ToDecimal(type.MinimumValue);
+						(control as NumericUpDown).Maximum = Convert.ToDecimal(type.MaximumValue);
 						// The control is added before Value is set; a value outside
 						// Minimum..Maximum makes NumericUpDown throw.
 						tabPage.Controls.Add(control);
@@ -341,8 +341,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 		/// </summary>
 		private void control_Validated(object sender, System.EventArgs e)
 		{
-			// Any exception while writing back is caught and dropped, so a rejected value leaves
-			// the parameter unchanged with no message.
+			// A value that the device rejects leaves the parameter unchanged, and the user is told.
 			try
 			{
 				if(_parameterToControl.ContainsKey(sender.GetHashCode()))
@@ -364,12 +363,14 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 						IParameterEnumValue pev = GetParameterEnumValueForParameterAndDisplayedValue(dp, 
 							((string)(sender as ComboBox).SelectedItem));
 
-						dp.Value = pev.RealValue;
+						if (pev != null)
+							dp.Value = pev.RealValue;
 					}
 				}
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				MessageBox.Show(this, ex.Message, "Parameter not set");
 			}
 		}
 
@@ -385,8 +386,8 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 				if(childParameterEnumValue.DisplayedValue == displayedValue)
 					return childParameterEnumValue;
 			}
-			// Null when no enum value shows this text; the caller then throws on RealValue, which
-			// its catch swallows.
+			// Null when no enum value shows this text, e.g. a combo box without a selection; the
+			// caller then leaves the parameter unchanged.
 			return null;
 		}
 	}

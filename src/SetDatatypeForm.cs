@@ -23,8 +23,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 		private System.Windows.Forms.Button buttonOK;
 		private System.Windows.Forms.Button buttonCancel;
 		/// <summary>
-		/// Stays -1 when the parameterless constructor is used, so no data type length matches and
-		/// only "none" is listed.
+		/// Stays -1 when the parameterless constructor is used; only "none" is listed then.
 		/// </summary>
 		private readonly short _communicationLengthInBits = -1;
 
@@ -121,6 +120,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 				labelDeviceCommObjectName.Text = "none";
 				groupBoxDatatype.Enabled = false;
 				groupBoxSubType.Enabled = false;
+				return;
 			}
 	
 			//
@@ -187,7 +187,9 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 			// add empty
 			comboBoxDatatype.Items.Add(new DatatypeComboBoxItem(null));
 
-			// add datatypes
+			// add datatypes; without a communication object only "none" is listed
+			if (_deviceCommObject == null)
+				return;
 			foreach (IEibDataType dataType in _deviceCommObject.DomRoot.Welrotro.EibDataTypes)
 			{
 				// filter
@@ -213,15 +215,14 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 		{
 			if (_deviceCommObject != null)
 			{
-				// Both combo boxes need a selection here; if none is selected the cast gives null
-				// and reading DataType throws.
+				// A combo box without a selection (the current value is not listed) keeps the current value.
 				DatatypeComboBoxItem datatypeComboBoxItem = comboBoxDatatype.SelectedItem as DatatypeComboBoxItem;
 				SubtypeComboBoxItem subtypeComboBoxItem = comboBoxSubtype.SelectedItem as SubtypeComboBoxItem;
 				
 				// DataType
-				IEibDataType dataType = datatypeComboBoxItem.DataType;
+				IEibDataType dataType = datatypeComboBoxItem != null ? datatypeComboBoxItem.DataType : _deviceCommObject.EibDataType;
 				// DataSubtype
-				IEibDataSubtype dataSubtype = subtypeComboBoxItem.SubType;
+				IEibDataSubtype dataSubtype = subtypeComboBoxItem != null ? subtypeComboBoxItem.SubType : _deviceCommObject.EibDataSubtype;
 
 				// set new values
 				_deviceCommObject.EibDataType = (EibDataType) dataType;

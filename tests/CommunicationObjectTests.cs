@@ -182,6 +182,35 @@ namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 		}
 
 		[Fact]
+		public void OKKeepsATypeOfAnotherSizeAndWithoutAnObjectListsOnlyNone()
+		{
+			XElement temperature = _sample.Element("CommunicationObject", 1);
+			temperature.SetAttributeValue("EibDataType", 1);
+			temperature.SetAttributeValue("EibDataSubtype", 8);
+			_sample.Run(dialog =>
+			{
+				Select(List(dialog), 2);
+				Sample.Answer(form =>
+				{
+					Assert.Null(Sample.Field<ComboBox>(form, "comboBoxDatatype").SelectedItem);
+					Sample.Click(form, "OK");
+				}, Menu(dialog, "menuItemSetDatatype").PerformClick);
+				Assert.Equal("DPT 1.008 Up/Down (ID=8)", List(dialog).Items[2].SubItems[4].Text);
+			});
+			Assert.Equal(new[] { "1", "8" }, new[] { "EibDataType", "EibDataSubtype" }.Select(a => temperature.Attribute(a).Value));
+
+			using (SetDatatypeForm form = new SetDatatypeForm())
+			{
+				Sample.Answer(shown =>
+				{
+					Assert.Equal("none", Sample.Field<Label>(shown, "labelDeviceCommObjectName").Text);
+					Assert.Equal(new[] { "none" }, Sample.Field<ComboBox>(shown, "comboBoxDatatype").Items.Cast<object>().Select(i => i.ToString()));
+					Sample.Click(shown, "OK");
+				}, () => form.ShowDialog());
+			}
+		}
+
+		[Fact]
 		public void ChangingTheTypeResetsTheSubtypeToNoneAndCancelWritesNothing()
 		{
 			_sample.Run(dialog =>

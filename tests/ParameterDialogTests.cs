@@ -101,10 +101,13 @@ namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 			});
 		}
 
+		/// <summary>
+		/// The switch-on delay's maximum is raised above the signed 32-bit range, as an unsigned 32-bit parameter may have it.
+		/// </summary>
 		[Fact]
 		public void PageTabsHoldOneControlPerChildByDisplayOrderWithTheCurrentValue()
 		{
-			new Sample().Run(dialog =>
+			new Sample(d => d.Descendants("Parameter").First(p => (string)p.Attribute("Number") == "21").SetAttributeValue("Maximum", uint.MaxValue)).Run(dialog =>
 			{
 				TabControl tabs = Sample.Field<TabControl>(dialog, "tabControlParameters");
 				Control[] general = ControlsOf(tabs.TabPages[1]);
@@ -116,7 +119,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 				Control[] timing = ControlsOf(tabs.TabPages[2]);
 				Assert.Equal(new[] { "Switch-on delay (s)", "Temperature offset" }, tabs.TabPages[2].Controls.OfType<Label>().Select(l => l.Text));
 				NumericUpDown delay = (NumericUpDown)timing[0];
-				Assert.Equal(new[] { 5m, 0m, 255m }, new[] { delay.Value, delay.Minimum, delay.Maximum });
+				Assert.Equal(new[] { 5m, 0m, 4294967295m }, new[] { delay.Value, delay.Minimum, delay.Maximum });
 				Assert.Equal(-50m, ((NumericUpDown)timing[1]).Minimum);
 			});
 		}
