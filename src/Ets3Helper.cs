@@ -103,8 +103,8 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 			// Formatting the value 1 shows the address format: two parts split by '/' mean
 			// "main/sub", any other count is treated as not two-level.
 			string formattedValue = fpc.Format(1, "eteC.GroupAddress", 0);
-			string[] bla = formattedValue.Split('/');
-			s_twoLevelGroups = bla.Length == 2;
+			string[] addressParts = formattedValue.Split('/');
+			s_twoLevelGroups = addressParts.Length == 2;
 		}
 
 
