@@ -308,16 +308,15 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 		/// <summary>
 		/// Gets the DcoListItem for a device communication object. Returns null if none has been found.
 		/// </summary>
-		/// <param name="deviceCOmmObject"></param>
+		/// <param name="deviceCommObject"></param>
 		/// <returns></returns>
-		private DcoListItem GetListViewItemByDeviceCommObject(IDeviceCommunicationObject deviceCOmmObject)
+		private DcoListItem GetListViewItemByDeviceCommObject(IDeviceCommunicationObject deviceCommObject)
 		{
 			// Every item is cast to DcoListItem, which holds because
-			// LoadDeviceCommunicationObjects adds only those. The object casts force a reference
-			// comparison.
+			// LoadDeviceCommunicationObjects adds only those. == on interfaces compares references.
 			foreach(DcoListItem listItem in Items)
 			{
-				if ((object)listItem.DeviceCommunicationObject == (object)deviceCOmmObject)
+				if (listItem.DeviceCommunicationObject == deviceCommObject)
 					return listItem;
 			}
 
