@@ -169,8 +169,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 			public override string ToString()
 			{
 				// One parser instance is shared by all list items; the ListBox displays this text.
-				string s = s_parser.Format(_theAssociation.GroupAddress.GroupAddress, "eteC.GroupAddress",0);
-				return string.Format("{0} {1}", s, _theAssociation.GroupAddress.Name);
+				return string.Format("{0} {1}", s_parser.Format(_theAssociation.GroupAddress.GroupAddress, "eteC.GroupAddress",0), _theAssociation.GroupAddress.Name);
 			}
 
 			public IAssociation Association
