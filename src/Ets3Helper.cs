@@ -87,11 +87,7 @@ namespace WELROTRO.EtecSdkUIPlugInDemo
 		private static void ReadLCIDfromEts3()
 		{
 			ILocalise localise = new LocaliseClass();
-			// 1033 is only a starting value for the out argument; the value GetDefaultLCID writes
-			// replaces it.
-			uint lcid = 1033;
-			localise.GetDefaultLCID(out lcid);
-			s_ets3LCID = lcid;
+			localise.GetDefaultLCID(out s_ets3LCID);
 		}
 
 		/// <summary>
