@@ -9,8 +9,9 @@ using Xunit;
 namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 {
 	/// <summary>
-	/// Jobs 4 to 7 on the communication object list as ParameterDialog holds it: rows 0 Switch (1 bit, visible,
-	/// linked to 0/0/1), 1 Dimming (4 bit, hidden, same number), 2 Temperature (2 byte).
+	/// Linking, visibility, associations and data types on the communication object list as ParameterDialog
+	/// holds it: rows 0 Switch (1 bit, visible, linked to 0/0/1), 1 Dimming (4 bit, hidden, same number),
+	/// 2 Temperature (2 byte).
 	/// </summary>
 	public class CommunicationObjectTests
 	{

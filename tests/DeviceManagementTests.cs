@@ -6,7 +6,7 @@ using Xunit;
 namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 {
 	/// <summary>
-	/// Job 9: the device management tab reads the mask version through Hawk.
+	/// The device management tab reads the mask version through Hawk.
 	/// </summary>
 	public class DeviceManagementTests
 	{

@@ -9,7 +9,7 @@ using Xunit;
 namespace WELROTRO.EtecSdkUIPlugInDemo.Tests
 {
 	/// <summary>
-	/// Jobs 1, 2, 3, 8 and 10: the dialog as the host opens it, its tree, list and parameter tabs, and Ets3Helper.
+	/// The dialog as the host opens it, its tree, list and parameter tabs, and Ets3Helper.
 	/// </summary>
 	public class ParameterDialogTests
 	{
